@@ -111,7 +111,6 @@ namespace Microsoft.Office.Interop.Excel
         if (sheet.Password != null) sheet.Sheet.ProtectSheet(sheet.Password);
       using (FileStream fs = new FileStream(stPath, FileMode.Create, FileAccess.Write))
         Book.Write(fs);
-      Saved = true;
     }
 
     /// <summary>
