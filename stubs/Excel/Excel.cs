@@ -33,14 +33,12 @@ namespace Microsoft.Office.Interop.Excel
 
   public class Workbooks
   {
-    private readonly List<Workbook> m_Open = new List<Workbook>();
-
     /// <summary>A new workbook with one empty sheet, not yet saved anywhere.</summary>
     public Workbook Add()
     {
       IWorkbook book = new XSSFWorkbook();
       book.CreateSheet("Sheet1");
-      return Keep(new Workbook(this, book, null));
+      return new Workbook(book, null);
     }
 
     /// <summary>Reads an .xlsx or .xls file; throws when it can't, as Excel does.</summary>
@@ -48,32 +46,20 @@ namespace Microsoft.Office.Interop.Excel
     {
       string stPath = Path.GetFullPath(Filename);
       using (FileStream fs = new FileStream(stPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-        return Keep(new Workbook(this, WorkbookFactory.Create(fs), stPath));
+        return new Workbook(WorkbookFactory.Create(fs), stPath);
     }
 
-    public void Close()
-    {
-      foreach (Workbook book in m_Open.ToList()) book.Close(null, null, null);
-    }
-
-    private Workbook Keep(Workbook book)
-    {
-      m_Open.Add(book);
-      return book;
-    }
-
-    internal void Forget(Workbook book) { m_Open.Remove(book); }
+    /// <summary>Workbooks hold no file open, so closing them leaves nothing to release.</summary>
+    public void Close() { }
   }
 
   public class Workbook
   {
-    private readonly Workbooks m_Owner;
     private string m_stPath;
     internal IWorkbook Book;
 
-    internal Workbook(Workbooks owner, IWorkbook book, string stPath)
+    internal Workbook(IWorkbook book, string stPath)
     {
-      m_Owner = owner;
       Book = book;
       m_stPath = stPath;
       Sheets = new Sheets(Enumerable.Range(0, book.NumberOfSheets).Select(i => new Worksheet(this, i)).ToList());
@@ -103,7 +89,8 @@ namespace Microsoft.Office.Interop.Excel
     /// <summary>Writes a copy under another name; the workbook keeps its own name.</summary>
     public void SaveCopyAs(object Filename) { Write(Path.GetFullPath((string)Filename)); }
 
-    public void Close(object SaveChanges, object Filename, object RouteWorkbook) { m_Owner.Forget(this); }
+    /// <summary>Closes without saving; the file was read whole, so nothing stays open.</summary>
+    public void Close(object SaveChanges, object Filename, object RouteWorkbook) { }
 
     private void Write(string stPath)
     {
