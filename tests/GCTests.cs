@@ -33,6 +33,14 @@ namespace Tests
       Assert.False(geoCoding.ReLoadData());
     }
 
+    [Fact]
+    public void LoadData_SkipsARoadLineWithoutTheEndMarker()
+    {
+      File.AppendAllText(Folder + "上海l.txt", Security.Encode("福州路|1%1%1%1&0&0&0&0&H51G001|0%0%0") + "\n");
+      Assert.True(new GeoCoding().ReLoadData());
+      Assert.Equal("9", new GeoCoding().GeocodingCS("上海", "南京东路51号").PointType);
+    }
+
     [Theory]
     [InlineData("人民广场", "4", 121.4737, 31.2304)]
     [InlineData("南京东路100号", "9", 121.4832, 31.2386)]
@@ -82,6 +90,12 @@ namespace Tests
       Assert.Equal(stWord, word.KeyWord);
       Assert.Equal(iLevel, word.PointLevel);
       Assert.Equal(iNumber, word.RdNum);
+    }
+
+    [Fact]
+    public void GetSplitWord_GivesNullWithoutAPlaceWord()
+    {
+      Assert.Null(new SWord().GetSplitWord("上海", "北京"));
     }
 
     [Fact]

@@ -71,7 +71,7 @@ namespace GC
                         gcpoint.GY = context[5].Trim();
                         gcpoint.MapBar = context[6].Trim();
 
-                        int hashno = gcpoint.PointName.GetHashCode();
+                        string hashno = gcpoint.PointName;
 
                         if (!PointHashTable.ContainsKey(hashno))
                             PointHashTable.Add(hashno, gcpoint);
@@ -106,7 +106,7 @@ namespace GC
                     {
                         Context = Security.Decode(Context).Trim();
 
-                        if (Context.IndexOf("|") < 0 || Context == string.Empty)
+                        if (Context.IndexOf("|") < 0 || Context.IndexOf("$") < 0 || Context == string.Empty)
                             continue;
 
                         Context = Context.Substring(0, Context.IndexOf("$"));
@@ -181,7 +181,7 @@ namespace GC
                             }
                         }
 
-                        int hashno = gcline.RoadName.GetHashCode();
+                        string hashno = gcline.RoadName;
 
                         if (!LineHashTable.ContainsKey(hashno))
                             LineHashTable.Add(hashno, gcline);
@@ -266,7 +266,7 @@ namespace GC
                 else
                     gcresult.PointName = mygcsplitword.KeyWord;
 
-                int hashno = gcresult.PointName.Trim().GetHashCode();
+                string hashno = gcresult.PointName.Trim();
 
                 if (PointHashTable.ContainsKey(hashno))
                 {
@@ -278,7 +278,7 @@ namespace GC
                 }
                 else
                 {
-                    hashno = mygcsplitword.KeyWord.GetHashCode();
+                    hashno = mygcsplitword.KeyWord;
                     if (LineHashTable.ContainsKey(hashno))
                     {
                         GCLine gcline = (GCLine)LineHashTable[hashno];

@@ -52,7 +52,7 @@ namespace GC
                     {
                         //取前xx位进行匹配
                         string tm = tempinstr.Substring(0, inlength - la);
-                        int key = tm.GetHashCode();
+                        string key = tm;
 
                         if (SplitWordHashTable.ContainsKey(key))
                         {
@@ -90,7 +90,7 @@ namespace GC
             }
 
             GCSplitWord Return = GetMaxPointLevelSplitWord(SWList);
-            if (Return.PointLevel == 6 && RdNum > 0)
+            if (Return != null && Return.PointLevel == 6 && RdNum > 0)
             {
                 Return.RdNum = RdNum;
                 Return.PointLevel = 9;
