@@ -153,6 +153,11 @@ namespace Tests
       Assert.False(pool.FileIsOpen(stA));
       Assert.Equal("to a", Cell(Load(stA).GetSheetAt(0), 0, 0));
       Assert.Equal("to b", Cell(Load(stB).GetSheetAt(0), 0, 0));
+      Assert.True(pool.CreateNewFile(stA));
+      pool.AddCell(1, "again");
+      pool.Dispose();
+      Assert.False(pool.FileIsOpen(stA));
+      Assert.Equal("again", Cell(Load(stA).GetSheetAt(0), 0, 0));
     }
 
     [Fact]
@@ -179,6 +184,9 @@ namespace Tests
       pool.Close();
       Assert.False(pool.FileIsOpen(stPath));
       Assert.Equal(0, pool.GetSheets());
+      Assert.True(pool.OpenFile(stPath));
+      pool.Dispose();
+      Assert.False(pool.FileIsOpen(stPath));
     }
 
     [Fact]
@@ -193,6 +201,10 @@ namespace Tests
       string[] lines = File.ReadAllLines(stLog, Encoding.GetEncoding(1251));
       Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d;OpenFile " + System.Text.RegularExpressions.Regex.Escape(stPath) + ";ERROR .+", lines[0]);
       Assert.Equal(2, Array.FindAll(lines, l => l.Contains(";OpenFile " + stPath + ";ERROR ")).Length);
+      ExcelReaderObject reader = new ExcelReaderObject();
+      reader.m_stLogFileName = stLog;
+      Assert.False(reader.OpenFile(stPath));
+      Assert.StartsWith("OpenFile " + stPath + ";ERROR ", reader.ErrMsg);
     }
 
     [Theory]

@@ -141,10 +141,11 @@ namespace ExcelNet
 				}
 				catch (Exception e)
 				{
-					m_stErrMsg = String.Format("OpenFile {0};ERROR {1}", stFileName, e.Message);
-					WriteLog(m_stErrMsg);
-					// Clear api COM object
+					String stErrMsg = String.Format("OpenFile {0};ERROR {1}", stFileName, e.Message);
+					WriteLog(stErrMsg);
+					// Clear api COM object; Close clears the message, so it is set after.
 					Close();
+					m_stErrMsg = stErrMsg;
 					return false;
 				}
 			}
@@ -352,7 +353,7 @@ namespace ExcelNet
 				// The list is semicolon-separated, and names match case-insensitively after
 				// trimming; "a; B;" selects sheets A and B.
 				stSubList = stSheetNameList.Split(seperator, StringSplitOptions.RemoveEmptyEntries);
-				for (int i = 0; i < stSubList.Count(); i++) splitSheetname.Add(stSubList[i].ToUpper().Trim());
+				for (int i = 0; i < stSubList.Count(); i++) if (stSubList[i].Trim() != "") splitSheetname.Add(stSubList[i].ToUpper().Trim());
 			}
 
 			try
@@ -505,6 +506,8 @@ namespace ExcelNet
 			//Во избежании избыточных вызовов освобождения управляемых и неуправляемых ресурсов требуется вызывать его только при явном вызове Dispose().
 			if (disposing)
 			{
+				// Every file still open is closed, so no Excel instance outlives the pool.
+				foreach (String stFileName in ExcelReaderObjectList.Keys.ToList()) Close(stFileName);
 				try
 				{
 					OleMessageFilter.Revoke();

@@ -55,8 +55,10 @@ namespace ExcelNet
       // Будьте осторожны , что метод Dispose может быть вызван несколько раз
       if (disposing)
       {
-        // Only the message filter is revoked; files still in the list are not closed here. Revoke
-        // acts on the calling thread, and a repeated call just registers no filter again.
+        // Files still in the list are closed, and so saved, before the message filter is revoked.
+        // Revoke acts on the calling thread, and a repeated call just registers no filter again.
+        foreach (string stFileName in new List<string>(ExcelWriterObjectList.Keys))
+          Close(stFileName);
         try
         {
           // Отключить обработку ошибок 'Вызов отклонен вызываемым'
