@@ -59,11 +59,6 @@ namespace GC
                         GCPoint gcpoint = new GCPoint();
                         gcpoint.PointName = context[0].Trim();
 
-                        if (gcpoint.PointName == "南京东路")
-                        {
-                            gcpoint.PointName = "南京东路";
-                        }
-
                         gcpoint.PointType = context[1].Trim();
                         gcpoint.CX = context[2].Trim();
                         gcpoint.CY = context[3].Trim();
@@ -71,10 +66,8 @@ namespace GC
                         gcpoint.GY = context[5].Trim();
                         gcpoint.MapBar = context[6].Trim();
 
-                        string hashno = gcpoint.PointName;
-
-                        if (!PointHashTable.ContainsKey(hashno))
-                            PointHashTable.Add(hashno, gcpoint);
+                        if (!PointHashTable.ContainsKey(gcpoint.PointName))
+                            PointHashTable.Add(gcpoint.PointName, gcpoint);
                     }
                 }
             }
@@ -181,10 +174,8 @@ namespace GC
                             }
                         }
 
-                        string hashno = gcline.RoadName;
-
-                        if (!LineHashTable.ContainsKey(hashno))
-                            LineHashTable.Add(hashno, gcline);
+                        if (!LineHashTable.ContainsKey(gcline.RoadName))
+                            LineHashTable.Add(gcline.RoadName, gcline);
                     }
                 }
             }
@@ -266,11 +257,11 @@ namespace GC
                 else
                     gcresult.PointName = mygcsplitword.KeyWord;
 
-                string hashno = gcresult.PointName.Trim();
+                string key = gcresult.PointName.Trim();
 
-                if (PointHashTable.ContainsKey(hashno))
+                if (PointHashTable.ContainsKey(key))
                 {
-                    GCPoint gcpoint = (GCPoint)PointHashTable[hashno];
+                    GCPoint gcpoint = (GCPoint)PointHashTable[key];
                     gcresult.PointType = gcpoint.PointType;
                     gcresult.GX = gcpoint.GX;
                     gcresult.GY = gcpoint.GY;
@@ -278,10 +269,10 @@ namespace GC
                 }
                 else
                 {
-                    hashno = mygcsplitword.KeyWord;
-                    if (LineHashTable.ContainsKey(hashno))
+                    key = mygcsplitword.KeyWord;
+                    if (LineHashTable.ContainsKey(key))
                     {
-                        GCLine gcline = (GCLine)LineHashTable[hashno];
+                        GCLine gcline = (GCLine)LineHashTable[key];
                         GCLineNo[] gclinenos;
                         if (mygcsplitword.RdNum % 2 == 0)
                             gclinenos = gcline.OLineNos;
@@ -388,7 +379,6 @@ namespace GC
             }
             catch
             {
-                sword = null;
                 return GetNoResultGCR();
             }
         }
@@ -403,7 +393,6 @@ namespace GC
             }
             catch
             {
-                sword = null;
                 return GetNoResultXML();
             }
         }

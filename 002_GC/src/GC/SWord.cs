@@ -52,11 +52,9 @@ namespace GC
                     {
                         //取前xx位进行匹配
                         string tm = tempinstr.Substring(0, inlength - la);
-                        string key = tm;
-
-                        if (SplitWordHashTable.ContainsKey(key))
+                        if (SplitWordHashTable.ContainsKey(tm))
                         {
-                            GCPoint point = (GCPoint)SplitWordHashTable[key];
+                            GCPoint point = (GCPoint)SplitWordHashTable[tm];
 
                             if (point.PointName == tm)
                             {

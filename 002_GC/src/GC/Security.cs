@@ -27,7 +27,6 @@ namespace GC
             byte[] byIV = System.Text.ASCIIEncoding.ASCII.GetBytes(IV_64);
 
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
-            int i = cryptoProvider.KeySize;
             MemoryStream ms = new MemoryStream();
             CryptoStream cst = new CryptoStream(ms, cryptoProvider.CreateEncryptor(byKey, byIV), CryptoStreamMode.Write);
 
@@ -54,9 +53,8 @@ namespace GC
             {
                 byEnc = Convert.FromBase64String(data);
             }
-            catch (Exception ex)
+            catch
             {
-                ex.Message.ToString();
                 return null;
             }
 
