@@ -415,14 +415,14 @@ namespace ExcelNet
 				}
 				if (m_ObjSheets != null)
 				{
-					for (int bstrtitle = 1; bstrtitle <= m_ObjSheets.Count; bstrtitle++)
+					for (int i = 1; i <= m_ObjSheets.Count; i++)
 					{
 						try
 						{
 							// Collecting before each release lets finalizers free temporary
 							// wrappers that the indexed sheet access leaves behind.
 							GC();
-							Marshal.ReleaseComObject(m_ObjSheets[bstrtitle]);
+							Marshal.ReleaseComObject(m_ObjSheets[i]);
 						}
 						catch (Exception e)
 						{
@@ -636,7 +636,7 @@ namespace ExcelNet
 			{
 				ExcelReaderObject oReaderObject = GetObject(stFileName);
 				if (oReaderObject == null) return "";
-				return oReaderObject.GetValue(iRowNum                          ,iCellNum);
+				return oReaderObject.GetValue(iRowNum, iCellNum);
 			}
 			catch { }
 			return "";
