@@ -3,7 +3,7 @@ internal class XLSReader : System.IDisposable
   /// <summary>
   /// Static, so any instance's Dispose releases it for all.
   /// </summary>
-  public static ExcelNet.ExcelReaderPool m_ExcelReaderObject = null;
+  public static ExcelNet.ExcelReaderPool m_ExcelReaderPool = null;
 
 
   public XLSReader()
@@ -11,10 +11,10 @@ internal class XLSReader : System.IDisposable
 
   private void ReleaseReaderPool()
   {
-    if(m_ExcelReaderObject != null)
-      m_ExcelReaderObject.Release();
+    if(m_ExcelReaderPool != null)
+      m_ExcelReaderPool.Release();
     // Nulling the shared field makes a repeated Dispose skip Release.
-    m_ExcelReaderObject = null;
+    m_ExcelReaderPool = null;
   }
 
   protected virtual void Dispose(bool disposing)
